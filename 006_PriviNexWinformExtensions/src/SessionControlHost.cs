@@ -41,6 +41,11 @@ namespace PriviNex.WinformExtensions
                 }
             }
         }
+
+        public bool ConfirmUserClose()
+        {
+            return _sessionControl.ConfirmUserClose();
+        }
         #endregion
 
     }

@@ -1,0 +1,125 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using NUnit.Framework;
+using PriviNex.WinformExtensions;
+
+namespace PriviNex.Tests
+{
+    /// <summary>
+    /// An edit field as a caller would write one.
+    /// </summary>
+    public class TestField : IBoundEditControl
+    {
+        public TestField(string value) { OriginalValueString = NewValueString = value; }
+        public string PropertyName { get { return "Name"; } }
+        public string OriginalValueString { get; private set; }
+        public string NewValueString { get; private set; }
+        public event EventHandler EntityValueChanged;
+
+        public void Edit(string value)
+        {
+            NewValueString = value;
+            EntityValueChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        public IBoundEditControl RestoreOriginalValue()
+        {
+            Edit(OriginalValueString);
+            return this;
+        }
+    }
+
+    [TestFixture]
+    public class WinformTests
+    {
+        [Test]
+        public void LabelIsRedWhileAnyFieldDiffersFromItsOriginal()
+        {
+            var label = new Label { ForeColor = Color.Blue };
+            var name = new TestField("Ann");
+            var city = new TestField("Oslo");
+            new LabelBoundControlChangeHighlighter(label, name, city);
+            Assert.AreEqual(Color.Black, label.ForeColor);
+
+            city.Edit("Rome");
+            Assert.AreEqual(Color.Red, label.ForeColor);
+            name.Edit("Bob");
+            city.RestoreOriginalValue();
+            Assert.AreEqual(Color.Red, label.ForeColor);
+            name.RestoreOriginalValue();
+            Assert.AreEqual(Color.Black, label.ForeColor);
+
+            var edited = new TestField("Ann");
+            edited.Edit("Eve");
+            new LabelBoundControlChangeHighlighter(label, edited);
+            Assert.AreEqual(Color.Red, label.ForeColor);
+        }
+
+        private class TestHost : IMultiSessionControlHost<string>
+        {
+            public TestHost(string key) { ActiveSessionControlKey = key; }
+            public string ActiveSessionControlKey { get; private set; }
+            public event EventHandler<SessionControlKeyChangingEventArgs<string>> OnSessionControlKeyChanging;
+            public event EventHandler OnSessionControlKeyChanged;
+
+            public void Select(string key)
+            {
+                var changing = new SessionControlKeyChangingEventArgs<string>(ActiveSessionControlKey);
+                OnSessionControlKeyChanging?.Invoke(this, changing);
+                if (changing.Cancel) return;
+                ActiveSessionControlKey = key;
+                OnSessionControlKeyChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        private class TestPage : ISessionControl
+        {
+            public int Initialized;
+            public bool MayClose = true;
+            public void Initialize() { Initialized++; }
+            public bool ConfirmUserClose() { return MayClose; }
+        }
+
+        [Test]
+        public void BinderInitializesTheActivePageAndHonoursARefusedClose()
+        {
+            var once = new TestPage();
+            var always = new TestPage();
+            var binder = new SessionControlBinder<string>();
+            binder.AddPage("once", new SessionControlWrapper(once, false));
+            binder.AddPage("always", new SessionControlWrapper(always, true));
+            var host = new TestHost("once");
+
+            binder.Initialize(host);
+            Assert.AreEqual(1, once.Initialized);
+
+            host.Select("always");
+            Assert.AreEqual(1, always.Initialized);
+
+            always.MayClose = false;
+            host.Select("once");
+            Assert.AreEqual("always", host.ActiveSessionControlKey);
+
+            always.MayClose = true;
+            host.Select("once");
+            host.Select("always");
+            Assert.AreEqual(1, once.Initialized);
+            Assert.AreEqual(2, always.Initialized);
+            Assert.IsNull(binder["unknown"]);
+        }
+
+        [TestCase(false, 1)]
+        [TestCase(true, 2)]
+        public void HostInitializesOnceUnlessToldToReinitialize(bool reInitialize, int expected)
+        {
+            var page = new TestPage { MayClose = false };
+            var host = new SessionControlHost(page, reInitialize);
+            host.Initialize();
+            host.Initialize();
+
+            Assert.AreEqual(expected, page.Initialized);
+            Assert.IsFalse(host.ConfirmUserClose());
+        }
+    }
+}
