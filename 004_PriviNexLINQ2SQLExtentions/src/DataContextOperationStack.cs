@@ -192,10 +192,9 @@ namespace PriviNex.LINQ2SQLExtentions
             public override void Execute(DataContext context,
                 DataContextOperationStack stack)
             {
-                // This deletes the recorded instance itself, unlike the other operations, which
-                // map to a context copy.
+                // Like the other operations, this maps the recorded instance to its context copy.
                 context.GetTable(OperationEntity.GetType()).
-                    DeleteOnSubmit(OperationEntity);
+                    DeleteOnSubmit(OperationEntity.GetOnContext(context));
             }
             
             public DeleteEntityOperation(Entity entity)
