@@ -1,0 +1,147 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using NUnit.Framework;
+using PriviNex.LINQ2SQLExtentions;
+
+namespace PriviNex.Tests
+{
+    /// <summary>
+    /// Changes are recorded through a wrapper on one context, replayed by Execute on a second and
+    /// read back from a third.
+    /// </summary>
+    [TestFixture]
+    public class TransientDataContextWrapperTests
+    {
+        private string _file;
+        private TestDataContext _recorder;
+        private TransientDataContextWrapper _wrapper;
+
+        [SetUp]
+        public void SetUp()
+        {
+            _file = TestDataContext.NewDatabase();
+            var context = new TestDataContext(_file);
+            context.Invoices.InsertOnSubmit(new Invoice { InvoiceID = "A", Description = "start" });
+            context.SubmitChanges();
+            _recorder = new TestDataContext(_file);
+            _wrapper = new TransientDataContextWrapper(_recorder);
+        }
+
+        private DataChanges Execute()
+        {
+            return _wrapper.Execute(new TestDataContext(_file));
+        }
+
+        private List<Invoice> Invoices()
+        {
+            return new TestDataContext(_file).Invoices.OrderBy(i => i.InvoiceID).ToList();
+        }
+
+        private Invoice Loaded(string invoiceID)
+        {
+            return _recorder.Invoices.Single(i => i.InvoiceID == invoiceID);
+        }
+
+        private DataContextOperationStack Stack()
+        {
+            return (DataContextOperationStack)typeof(TransientDataContextWrapper)
+                .GetField("_operationStack", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_wrapper);
+        }
+
+        [Test]
+        public void ANewEntityIsInsertedWithItsValues()
+        {
+            var invoice = new Invoice();
+            _wrapper.RegisterNew(invoice);
+            invoice.InvoiceID = "B";
+            invoice.Description = "new";
+            _wrapper.Persist(invoice);
+
+            var changes = Execute();
+
+            Assert.AreEqual("B", ((Invoice)changes.Inserts.Single()).InvoiceID);
+            Assert.AreEqual("new", Invoices()[1].Description);
+            Assert.IsFalse(Stack().HasOperations);
+        }
+
+        [Test]
+        public void EditsOfALoadedEntityAreReplayedAsAnUpdateAndRecordedOnceEach()
+        {
+            var invoice = Loaded("A");
+            _wrapper.RegisterForChanges(invoice);
+            _wrapper.RegisterForChanges(invoice);
+            invoice.Description = "changed";
+
+            var queue = (Queue<DataContextOperationStack.EntityOperation>)typeof(DataContextOperationStack)
+                .GetField("_operationQueue", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Stack());
+            Assert.AreEqual(1, queue.Count);
+
+            var changes = Execute();
+
+            Assert.AreEqual("changed", ((Invoice)changes.Updates.Single()).Description);
+            Assert.AreEqual("changed", Invoices().Single().Description);
+        }
+
+        [Test]
+        public void ANewChildOfARegisteredParentIsInsertedThroughTheAssociation()
+        {
+            var invoice = Loaded("A");
+            _wrapper.RegisterForChanges(invoice);
+            var item = new InvoiceItem();
+            _wrapper.RegisterNew(item);
+            item.Description = "line";
+            item.Invoice = invoice;
+
+            Execute();
+
+            var stored = new TestDataContext(_file).InvoiceItems.Single();
+            Assert.AreEqual("A", stored.InvoiceID);
+            Assert.AreEqual("line", stored.Description);
+            Assert.AreNotEqual(0, stored.InvoiceItemID);
+        }
+
+        [Test]
+        public void DeleteRemovesTheRow()
+        {
+            _wrapper.Delete(Loaded("A"));
+
+            var changes = Execute();
+
+            Assert.AreEqual("A", ((Invoice)changes.Deletes.Single()).InvoiceID);
+            CollectionAssert.IsEmpty(Invoices());
+        }
+
+        [Test]
+        public void AFailingSubmitRollsBackAllThatExecuteDid()
+        {
+            var valid = new Invoice();
+            _wrapper.RegisterNew(valid);
+            valid.InvoiceID = "B";
+            valid.Description = "valid";
+            _wrapper.Persist(valid);
+            var loaded = Loaded("A");
+            _wrapper.RegisterForChanges(loaded);
+            loaded.Description = "changed";
+            // Description is NOT NULL in the table
+            var invalid = new Invoice();
+            _wrapper.RegisterNew(invalid);
+            invalid.InvoiceID = "C";
+            _wrapper.Persist(invalid);
+
+            Assert.Catch(() => Execute());
+
+            Assert.AreEqual("A start", string.Join(", ", Invoices().Select(i => i.InvoiceID + " " + i.Description)));
+            Assert.IsFalse(Stack().HasOperations);
+        }
+
+        [Test]
+        public void PersistWithoutRegisterNewFailsOnExecute()
+        {
+            _wrapper.Persist(new Invoice { InvoiceID = "B", Description = "unregistered" });
+
+            Assert.Throws<KeyNotFoundException>(() => Execute());
+            Assert.AreEqual(1, Invoices().Count);
+        }
+    }
+}
