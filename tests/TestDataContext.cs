@@ -14,9 +14,9 @@ namespace PriviNex.Tests
     /// </summary>
     public class TestDataContext : ManagedDataContext
     {
-        private static readonly MappingSource Mapping = new AttributeMappingSource();
+        private static readonly MappingSource mappingSource = new AttributeMappingSource();
 
-        public TestDataContext(string file) : base(new SqlServerStandInConnection("Data Source=" + file), Mapping)
+        public TestDataContext(string file) : base(new SqlServerStandInConnection("Data Source=" + file), mappingSource)
         {
         }
 
