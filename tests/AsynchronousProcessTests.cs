@@ -11,44 +11,42 @@ namespace PriviNex.Tests
     public class AsynchronousProcessTests
     {
         private static Control _ui;
+        private static Thread _uiThread;
 
         /// <summary>
         /// Runs start on one Windows Forms message loop thread that all tests share, after wire has
         /// hooked the process's events, and waits until a moment after wire's finish is called, so
         /// late events still arrive. Each logged event is marked when it arrives off that thread.
         /// </summary>
-        public static List<string> RunOnUiThread(Action<Action<string>, Action> wire, Action start, out Thread uiThread)
+        public static List<string> RunOnUiThread(Action<Action<string>, Action> wire, Action start)
         {
             if (_ui == null)
             {
                 var ready = new ManualResetEventSlim();
-                new Thread(() =>
+                (_uiThread = new Thread(() =>
                 {
                     _ui = new Control();
                     _ui.CreateControl();
                     ready.Set();
                     Application.Run();
-                }) { IsBackground = true }.Start();
+                }) { IsBackground = true }).Start();
                 ready.Wait();
             }
 
             var log = new List<string>();
             var done = new ManualResetEventSlim();
-            Thread ui = null;
             _ui.Invoke((Action)(() =>
             {
-                ui = Thread.CurrentThread;
                 Action finish = () =>
                 {
                     var timer = new System.Windows.Forms.Timer { Interval = 300 };
                     timer.Tick += (s, e) => { timer.Dispose(); done.Set(); };
                     timer.Start();
                 };
-                wire(name => log.Add(Thread.CurrentThread == ui ? name : name + " off the UI thread"), finish);
+                wire(name => log.Add(Thread.CurrentThread == _uiThread ? name : name + " off the UI thread"), finish);
                 start();
             }));
             Assert.IsTrue(done.Wait(20000), "the process did not end: " + string.Join(", ", log));
-            uiThread = ui;
             return log;
         }
 
@@ -67,7 +65,7 @@ namespace PriviNex.Tests
             public void Report(string text) { ReportProgress(new ProgressReportEventArgs(text)); }
         }
 
-        private static List<string> Run(AsynchronousProcess process, out Thread uiThread)
+        private static List<string> Run(AsynchronousProcess process)
         {
             return RunOnUiThread((log, finish) =>
             {
@@ -76,27 +74,25 @@ namespace PriviNex.Tests
                 process.OnTerminalException += (s, e) => log("exception " + e.Exception.Message);
                 process.OnComplete += (s, e) => { log("complete"); finish(); };
                 process.OnAbort += (s, e) => { log("abort"); finish(); };
-            }, process.Start, out uiThread);
+            }, process.Start);
         }
 
         [Test]
         public void StartRunsTheWorkOffTheCallingThreadAndPostsEventsBackToIt()
         {
             var worker = new Worker { Work = w => { w.Report("half"); w.Report("all"); } };
-            Thread ui;
-            var log = Run(worker, out ui);
+            var log = Run(worker);
 
             CollectionAssert.AreEqual(new[] { "started", "progress half 0", "progress all 0", "complete" }, log);
             Assert.IsNotNull(worker.WorkThread);
-            Assert.AreNotEqual(ui, worker.WorkThread);
+            Assert.AreNotEqual(_uiThread, worker.WorkThread);
             Assert.IsFalse(worker.Running);
         }
 
         [Test]
         public void AnExceptionInTheWorkIsReportedAndTheProcessStillCompletes()
         {
-            Thread ui;
-            var log = Run(new Worker { Work = w => { throw new InvalidOperationException("broken"); } }, out ui);
+            var log = Run(new Worker { Work = w => { throw new InvalidOperationException("broken"); } });
 
             CollectionAssert.AreEqual(new[] { "started", "exception broken", "complete" }, log);
         }
@@ -132,8 +128,7 @@ namespace PriviNex.Tests
                 if (w.CheckAbortRequest()) return;
                 reachedAfterCheck = true;
             };
-            Thread ui;
-            var log = Run(worker, out ui);
+            var log = Run(worker);
 
             CollectionAssert.AreEqual(new[] { "started", "abort" }, log);
             Assert.IsFalse(reachedAfterCheck);
@@ -178,8 +173,7 @@ namespace PriviNex.Tests
                 l.Report("saving");
                 l.Report(new ProgressReportEventArgs("text", 50));
             };
-            Thread ui;
-            var log = Run(loader, out ui);
+            var log = Run(loader);
 
             CollectionAssert.AreEqual(new[] { "started", "progress loading 0", "progress loading 25", "progress loading 50",
                 "progress saving 50", "exception Use ImmeasurableAsynchronousProcess.ReportProgress(string text)", "complete" }, log);
@@ -197,8 +191,7 @@ namespace PriviNex.Tests
                 l.RequestAbort();
                 l.CheckAbortRequest();
             };
-            Thread ui;
-            var log = Run(loader, out ui);
+            var log = Run(loader);
 
             CollectionAssert.AreEqual(new[] { "started", "abort" }, log);
             Assert.IsFalse(generator.Ticking);

@@ -1,5 +1,4 @@
 using System;
-using System.Threading;
 using NUnit.Framework;
 using PriviNex.WinformExtensions;
 
@@ -28,14 +27,13 @@ namespace PriviNex.Tests
         public void EventsArriveInOrderOnTheStartingThread(bool fail, string[] expected)
         {
             var worker = new Worker(fail);
-            Thread ui;
             var log = AsynchronousProcessTests.RunOnUiThread((record, finish) =>
             {
                 worker.OnStarted += (s, e) => record("started");
                 worker.OnProgressReport += (s, e) => record("progress " + e.Text + " " + e.Percentage);
                 worker.OnTerminalException += (s, e) => record("exception " + e.Exception.Message);
                 worker.OnComplete += (s, e) => { record("complete"); finish(); };
-            }, worker.Start, out ui);
+            }, worker.Start);
 
             CollectionAssert.AreEqual(expected, log);
         }
