@@ -151,9 +151,17 @@ namespace PriviNex.Tests
 
         private class Loader : ImmeasurableAsynchronousProcess
         {
+            private readonly SteppedRolling _generator;
             public Action<Loader> Work;
-            public Loader(ProgressPercentageGenerator generator) : base(generator, "loader") { }
-            protected override void DoWork() { Work(this); }
+            public Loader(SteppedRolling generator) : base(generator, "loader") { _generator = generator; }
+
+            protected override void DoWork()
+            {
+                // Start starts the generator just after the work
+                SpinWait.SpinUntil(() => _generator.Ticking, 10000);
+                Work(this);
+            }
+
             public void Report(string text) { ReportProgress(text); }
             public void Report(ProgressReportEventArgs eventArgs) { ReportProgress(eventArgs); }
         }
@@ -165,8 +173,6 @@ namespace PriviNex.Tests
             var loader = new Loader(generator);
             loader.Work = l =>
             {
-                // Start starts the generator just after the work
-                SpinWait.SpinUntil(() => generator.Ticking, 10000);
                 l.Report("loading");
                 generator.Tick();
                 generator.Tick();
@@ -187,7 +193,6 @@ namespace PriviNex.Tests
             var loader = new Loader(generator);
             loader.Work = l =>
             {
-                SpinWait.SpinUntil(() => generator.Ticking, 10000);
                 l.RequestAbort();
                 l.CheckAbortRequest();
             };

@@ -43,10 +43,14 @@ namespace PriviNex.Tests
             return _recorder.Invoices.Single(i => i.InvoiceID == invoiceID);
         }
 
+        private static T Private<T>(object owner, string field)
+        {
+            return (T)owner.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
         private DataContextOperationStack Stack()
         {
-            return (DataContextOperationStack)typeof(TransientDataContextWrapper)
-                .GetField("_operationStack", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_wrapper);
+            return Private<DataContextOperationStack>(_wrapper, "_operationStack");
         }
 
         [Test]
@@ -73,9 +77,7 @@ namespace PriviNex.Tests
             _wrapper.RegisterForChanges(invoice);
             invoice.Description = "changed";
 
-            var queue = (Queue<DataContextOperationStack.EntityOperation>)typeof(DataContextOperationStack)
-                .GetField("_operationQueue", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Stack());
-            Assert.AreEqual(1, queue.Count);
+            Assert.AreEqual(1, Private<Queue<DataContextOperationStack.EntityOperation>>(Stack(), "_operationQueue").Count);
 
             var changes = Execute();
 
