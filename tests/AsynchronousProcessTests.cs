@@ -30,7 +30,7 @@ namespace PriviNex.Tests
                     ready.Set();
                     Application.Run();
                 }) { IsBackground = true }).Start();
-                ready.Wait();
+                Assert.IsTrue(ready.Wait(20000), "the UI thread did not start: its control could not be made");
             }
 
             var log = new List<string>();
