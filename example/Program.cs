@@ -229,25 +229,4 @@ namespace Example
             Thread.Sleep(300);
         }
     }
-
-    public class Field : IBoundEditControl
-    {
-        public Field(string value) { OriginalValueString = NewValueString = value; }
-        public string PropertyName { get { return "Name"; } }
-        public string OriginalValueString { get; private set; }
-        public string NewValueString { get; private set; }
-        public event EventHandler EntityValueChanged;
-
-        public void Edit(string value)
-        {
-            NewValueString = value;
-            EntityValueChanged?.Invoke(this, EventArgs.Empty);
-        }
-
-        public IBoundEditControl RestoreOriginalValue()
-        {
-            Edit(OriginalValueString);
-            return this;
-        }
-    }
 }

@@ -1,35 +1,12 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using Example;
 using NUnit.Framework;
 using PriviNex.WinformExtensions;
 
 namespace PriviNex.Tests
 {
-    /// <summary>
-    /// An edit field as a caller would write one.
-    /// </summary>
-    public class TestField : IBoundEditControl
-    {
-        public TestField(string value) { OriginalValueString = NewValueString = value; }
-        public string PropertyName { get { return "Name"; } }
-        public string OriginalValueString { get; private set; }
-        public string NewValueString { get; private set; }
-        public event EventHandler EntityValueChanged;
-
-        public void Edit(string value)
-        {
-            NewValueString = value;
-            EntityValueChanged?.Invoke(this, EventArgs.Empty);
-        }
-
-        public IBoundEditControl RestoreOriginalValue()
-        {
-            Edit(OriginalValueString);
-            return this;
-        }
-    }
-
     [TestFixture]
     public class WinformTests
     {
@@ -37,8 +14,8 @@ namespace PriviNex.Tests
         public void LabelIsRedWhileAnyFieldDiffersFromItsOriginal()
         {
             var label = new Label { ForeColor = Color.Blue };
-            var name = new TestField("Ann");
-            var city = new TestField("Oslo");
+            var name = new Field("Ann");
+            var city = new Field("Oslo");
             new LabelBoundControlChangeHighlighter(label, name, city);
             Assert.AreEqual(Color.Black, label.ForeColor);
 
@@ -50,7 +27,7 @@ namespace PriviNex.Tests
             name.RestoreOriginalValue();
             Assert.AreEqual(Color.Black, label.ForeColor);
 
-            var edited = new TestField("Ann");
+            var edited = new Field("Ann");
             edited.Edit("Eve");
             new LabelBoundControlChangeHighlighter(label, edited);
             Assert.AreEqual(Color.Red, label.ForeColor);
