@@ -43,6 +43,15 @@ namespace PriviNex.Tests
             return _recorder.Invoices.Single(i => i.InvoiceID == invoiceID);
         }
 
+        private void PersistNew(string invoiceID, string description)
+        {
+            var invoice = new Invoice();
+            _wrapper.RegisterNew(invoice);
+            invoice.InvoiceID = invoiceID;
+            invoice.Description = description;
+            _wrapper.Persist(invoice);
+        }
+
         private static T Private<T>(object owner, string field)
         {
             return (T)owner.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
@@ -56,11 +65,7 @@ namespace PriviNex.Tests
         [Test]
         public void ANewEntityIsInsertedWithItsValues()
         {
-            var invoice = new Invoice();
-            _wrapper.RegisterNew(invoice);
-            invoice.InvoiceID = "B";
-            invoice.Description = "new";
-            _wrapper.Persist(invoice);
+            PersistNew("B", "new");
 
             var changes = Execute();
 
@@ -117,11 +122,7 @@ namespace PriviNex.Tests
         [Test]
         public void AFailingSubmitRollsBackAllThatExecuteDid()
         {
-            var valid = new Invoice();
-            _wrapper.RegisterNew(valid);
-            valid.InvoiceID = "B";
-            valid.Description = "valid";
-            _wrapper.Persist(valid);
+            PersistNew("B", "valid");
             var loaded = Loaded("A");
             _wrapper.RegisterForChanges(loaded);
             loaded.Description = "changed";
