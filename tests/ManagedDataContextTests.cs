@@ -82,6 +82,7 @@ namespace PriviNex.Tests
             Assert.AreEqual(resolved, member.CurrentValue);
             Assert.IsTrue(conflict.IsResolved);
             Assert.AreEqual(resolved, mine.Description);
+            Assert.AreEqual(resolved, new TestDataContext(_file).Invoices.Single(i => i.InvoiceID == "A").Description);
             CollectionAssert.AreEqual(new[] { mine }, changes.Updates);
         }
 

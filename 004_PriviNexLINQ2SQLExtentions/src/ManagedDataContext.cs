@@ -155,10 +155,13 @@ namespace PriviNex.LINQ2SQLExtentions
                         // resolved instead of throwing again.
                         change.Resolve(refreshMode, true);
                     }
+
+                    // The resolved objects are submitted again, so the values that the refresh
+                    // mode kept reach the database.
+                    SubmitChanges();
                 }
 
-                // The scope completes even after conflicts. Resolution updates the objects, and
-                // those changes are not submitted again here.
+                // The scope completes even after conflicts, once the resolved values are submitted.
                 scope.Complete();
             }
 
