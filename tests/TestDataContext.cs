@@ -4,6 +4,7 @@ using System.Data.Linq;
 using System.Data.Linq.Mapping;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using PriviNex.LINQ2SQLExtentions;
 using SqlServerStandIn;
 
@@ -33,6 +34,7 @@ namespace PriviNex.Tests
         public Table<InvoiceItem> InvoiceItems { get { return GetTable<InvoiceItem>(); } }
     }
 
+    [DataContract]
     public abstract class TestEntity : Entity, INotifyPropertyChanging, INotifyPropertyChanged
     {
         public event PropertyChangingEventHandler PropertyChanging;
@@ -88,7 +90,7 @@ namespace PriviNex.Tests
         public EntitySet<InvoiceItem> InvoiceItems { get { return _InvoiceItems; } set { _InvoiceItems.Assign(value); } }
     }
 
-    [Table]
+    [Table, DataContract]
     public class InvoiceItem : TestEntity
     {
         private int _InvoiceItemID;

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Serialization;
 using NUnit.Framework;
 using PriviNex.LINQ2SQLExtentions;
 
@@ -106,6 +108,28 @@ namespace PriviNex.Tests
             Assert.AreEqual("A", stored.InvoiceID);
             Assert.AreEqual("line", stored.Description);
             Assert.AreNotEqual(0, stored.InvoiceItemID);
+        }
+
+        [Test]
+        public void NewEntitiesSentAcrossASerializationBoundaryAreEachInserted()
+        {
+            var serializer = new DataContractSerializer(typeof(InvoiceItem[]));
+            var stream = new MemoryStream();
+            serializer.WriteObject(stream, new[] { new InvoiceItem(), new InvoiceItem() });
+            stream.Position = 0;
+            var received = (InvoiceItem[])serializer.ReadObject(stream);
+            for (var i = 0; i < received.Length; i++)
+            {
+                _wrapper.RegisterNew(received[i]);
+                received[i].InvoiceID = "A";
+                received[i].Description = "sent " + i;
+                _wrapper.Persist(received[i]);
+            }
+
+            Execute();
+
+            CollectionAssert.AreEqual(new[] { "sent 0", "sent 1" },
+                new TestDataContext(_file).InvoiceItems.OrderBy(i => i.InvoiceItemID).Select(i => i.Description));
         }
 
         [Test]

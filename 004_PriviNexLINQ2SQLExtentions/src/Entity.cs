@@ -26,7 +26,8 @@ namespace PriviNex.LINQ2SQLExtentions
         /// Stores unique guid for this entity to be able to identify
         /// this entity between the serilaization bondaly.
         /// </summary>
-        private readonly Guid _transientGuid = Guid.NewGuid();
+        [DataMember]
+        private Guid _transientGuid = Guid.NewGuid();
 
         # endregion
 
@@ -36,6 +37,15 @@ namespace PriviNex.LINQ2SQLExtentions
         /// Default constructor.
         /// </summary>
         protected Entity()
+        {
+            ((INotifyPropertyChanged)this).PropertyChanged += Entity_PropertyChanged;
+        }
+
+        /// <summary>
+        /// Deserialization skips the constructor, so the subscription it makes is made here.
+        /// </summary>
+        [OnDeserialized]
+        private void OnDeserialized(StreamingContext context)
         {
             ((INotifyPropertyChanged)this).PropertyChanged += Entity_PropertyChanged;
         }
@@ -68,8 +78,8 @@ namespace PriviNex.LINQ2SQLExtentions
         {
             get
             {
-                // The guid is fixed at construction, so an entity keeps the same key for every
-                // lookup in DeserializedNewEntities for as long as it lives.
+                // The guid is fixed at construction and carried across serialization, so an
+                // entity keeps the same key for every lookup in DeserializedNewEntities.
                 return _transientGuid;
             }
         }
