@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Threading;
 using System.Windows.Forms;
 using NUnit.Framework;
@@ -117,7 +118,7 @@ namespace PriviNex.Tests
         }
 
         [Test]
-        public void AnAbortRequestSeenByTheWorkGivesAbortAndNoCompletion()
+        public void AnAbortRequestSeenByTheWorkGivesAbortAndNoCompletionForThatRunOnly()
         {
             var reachedAfterCheck = false;
             var worker = new Worker();
@@ -132,12 +133,17 @@ namespace PriviNex.Tests
 
             CollectionAssert.AreEqual(new[] { "started", "abort" }, log);
             Assert.IsFalse(reachedAfterCheck);
+
+            worker.Work = w => { Assert.IsFalse(w.CheckAbortRequest()); w.Report("again"); };
+            CollectionAssert.AreEqual(new[] { "started", "progress again 0", "complete" }, Run(worker));
         }
 
         private class SteppedRolling : RollingProgressPercentageGenerator
         {
             // A quarter a tick, with a timer that does not fire within a test: Tick steps it.
             public SteppedRolling() : base(TimeSpan.FromHours(4), TimeSpan.FromHours(1)) { }
+            public int StartDelay;
+            public override void Start() { Thread.Sleep(StartDelay); base.Start(); }
             public void Tick() { TimerElapsed(this, null); }
             public bool Ticking { get { return _timer.Enabled; } }
         }
@@ -151,14 +157,12 @@ namespace PriviNex.Tests
 
         private class Loader : ImmeasurableAsynchronousProcess
         {
-            private readonly SteppedRolling _generator;
             public Action<Loader> Work;
-            public Loader(SteppedRolling generator) : base(generator, "loader") { _generator = generator; }
+            public Loader(SteppedRolling generator) : base(generator, "loader") { }
+            public Loader(IContainer container) : base(container) { }
 
             protected override void DoWork()
             {
-                // Start starts the generator just after the work
-                SpinWait.SpinUntil(() => _generator.Ticking, 10000);
                 Work(this);
             }
 
@@ -200,6 +204,24 @@ namespace PriviNex.Tests
 
             CollectionAssert.AreEqual(new[] { "started", "abort" }, log);
             Assert.IsFalse(generator.Ticking);
+        }
+
+        [Test]
+        public void ImmeasurableWorkThatEndsBeforeTheGeneratorWouldStartLeavesItStopped()
+        {
+            var generator = new SteppedRolling { StartDelay = 300 };
+            var log = Run(new Loader(generator) { Work = l => { } });
+
+            CollectionAssert.AreEqual(new[] { "started", "complete" }, log);
+            Assert.IsFalse(generator.Ticking);
+        }
+
+        [Test]
+        public void ImmeasurableMadeInAContainerRunsWithoutAGenerator()
+        {
+            var log = Run(new Loader(new Container()) { Work = l => l.Report("loading") });
+
+            CollectionAssert.AreEqual(new[] { "started", "progress loading 0", "complete" }, log);
         }
 
         [Test]

@@ -161,12 +161,16 @@ namespace PriviNex.WinformExtensions
         /// <summary>
         /// Runs after DoWork ends, failed or not, so OnComplete is raised even after
         /// OnTerminalException. PostOperationCompleted ends the operation, and nothing can be
-        /// posted on it afterwards.
+        /// posted on it afterwards. Running stays true until then, and a Start, even from an
+        /// event handler, waits on the run lock until this run has ended.
         /// </summary>
         private void WorkComplete(IAsyncResult result)
         {
-            _asyncOp.PostOperationCompleted(_onCompleteDelegate, null);
-            _running = false;
+            lock (_runLock)
+            {
+                _asyncOp.PostOperationCompleted(_onCompleteDelegate, null);
+                _running = false;
+            }
         }
 
         /// <summary>
@@ -185,7 +189,6 @@ namespace PriviNex.WinformExtensions
                 // The exception is passed to handlers instead of being rethrown, so it never
                 // escapes the worker thread.
                 _asyncOp.Post(_onTerminalExceptionDelegate, new ExceptionEventArgs(e));
-                _running = false;
             }
         }
 

@@ -154,7 +154,7 @@ namespace PriviNex.WinformExtensions.Threading.AsyncProcess
 			// cannot both run for one start.
 			lock( _abortLock )
 			{
-				if( _abortRequested )
+				if( _abortRequested && !_aborted )
 				{
 					// Posts the abort event, then ends the operation and marks it aborted so
 					// WorkComplete skips the completion event.
@@ -162,10 +162,10 @@ namespace PriviNex.WinformExtensions.Threading.AsyncProcess
 					_asyncOp.Post(_onAbortDelegate, null);
 					_asyncOp.OperationCompleted();
 					_aborted = true;
-					_running = false;
 				}
-				// DoWork should poll this and return when it is true; the flag is never reset, so
-				// every later check also reports an abort.
+				// DoWork should poll this and return when it is true; the flag stays set until the
+				// next Start, so every later check in this run also reports an abort, and only the
+				// first one posts it.
 				return _abortRequested;
 			}
 		}
@@ -185,6 +185,7 @@ namespace PriviNex.WinformExtensions.Threading.AsyncProcess
 				// Only one run per instance at a time; Start throws while Running is true.
 				if (_running) throw new System.Exception("Process currently running; can not run mutiple instances of this process");
 				_running = true;
+				_abortRequested = _aborted = false;
 				// Captures the caller's synchronization context so every event is posted back to
 				// the starting thread.
 				_asyncOp = AsyncOperationManager.CreateOperation(_runLock);
@@ -196,6 +197,9 @@ namespace PriviNex.WinformExtensions.Threading.AsyncProcess
 
 		private void WorkComplete(IAsyncResult result)
 		{
+			// Holds the run lock too, so a Start, even from an OnComplete handler, waits until
+			// this run has ended.
+			lock( _runLock )
 			lock( _abortLock )
 			{
 				CleanUp();
@@ -219,11 +223,11 @@ namespace PriviNex.WinformExtensions.Threading.AsyncProcess
 			catch( System.Exception exception )
 			{
 				// A failure is reported as a terminal exception; WorkComplete still runs
-				// afterwards, so OnComplete is still posted.
-				_asyncOp.Post(_onTerminalExceptionDelegate, new ExceptionEventArgs(exception));
+				// afterwards, so OnComplete is still posted. After an abort the operation is
+				// completed, and nothing more is posted.
+				if (!_aborted)
+					_asyncOp.Post(_onTerminalExceptionDelegate, new ExceptionEventArgs(exception));
 			}
-
-			_running = false;
 		}
 
 		protected virtual void DoWork()

@@ -27,8 +27,8 @@ namespace PriviNex.WinformExtensions.Threading.AsyncProcess
 		}
 
 		/// <summary>
-		/// This constructor leaves the generator unset, so Start, CleanUp and
-		/// ReportProgress(string) would dereference null.
+		/// This constructor leaves the generator unset, so the process runs without simulated
+		/// progress and its reports carry a percentage of 0.
 		/// </summary>
 		protected ImmeasurableAsynchronousProcess(IContainer container)
 		{
@@ -46,10 +46,10 @@ namespace PriviNex.WinformExtensions.Threading.AsyncProcess
 
 		public override void Start()
 		{
-			// The base starts the worker first; the generator then resets to zero and begins
-			// ticking.
+			// The generator resets to zero and begins ticking before the base starts the worker,
+			// so the CleanUp of work that ends at once stops it.
+			_progressPercentageGenerator?.Start();
 			base.Start();
-			_progressPercentageGenerator.Start();
 		}
 
 		/// <summary>
@@ -64,13 +64,13 @@ namespace PriviNex.WinformExtensions.Threading.AsyncProcess
 		protected void ReportProgress(string text)
 		{
 			_progressText = text;
-			base.ReportProgress( new ProgressReportEventArgs(text, _progressPercentageGenerator.Percentage));
+			base.ReportProgress( new ProgressReportEventArgs(text, _progressPercentageGenerator?.Percentage ?? 0));
 		}
 
 		protected override void CleanUp()
 		{
 			// Called on abort and on completion so the timer stops ticking once the work ends.
-			_progressPercentageGenerator.Stop();
+			_progressPercentageGenerator?.Stop();
 		}
 
 		protected override void Dispose( bool disposing )
