@@ -91,8 +91,10 @@ namespace PriviNex.PropertyBinder
 
             PropertyName = propertyName;
             // Reads the current property value once, keeping it as the original and showing it in
-            // the editor.
+            // the editor, whose echo is suppressed as in the CurrentValue setter.
+            _suppressPropertyBoundControlOnValueChanged = true;
             Editor.BoundValue = OriginalValue = CurrentValue;
+            _suppressPropertyBoundControlOnValueChanged = false;
             return this;
         }
 
