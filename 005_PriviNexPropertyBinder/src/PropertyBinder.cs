@@ -9,7 +9,7 @@ namespace PriviNex.PropertyBinder
         private GetStringDelegate _getStringDelegate;
         private GetValueDelegate _getValueDelegate;
         private SetValueDelegate _setValueDelegate;
-        private bool _suppressPropertyBoundControlOnValueChanged;
+        private bool _suppressEditorOnBoundValueChanged;
 
         public PropertyType CurrentValue
         {
@@ -18,12 +18,12 @@ namespace PriviNex.PropertyBinder
             {
                 // Set before writing the editor so the editor's change event does not write the
                 // value back through the setter or raise OnValueChanged twice.
-                _suppressPropertyBoundControlOnValueChanged = true;
+                _suppressEditorOnBoundValueChanged = true;
                 Editor.BoundValue = value;
                 _setValueDelegate.Invoke(value);
                 // Cleared before raising OnValueChanged so handlers that edit the editor are
                 // reported again.
-                _suppressPropertyBoundControlOnValueChanged = false;
+                _suppressEditorOnBoundValueChanged = false;
 
                 if (OnValueChanged != null)
                     OnValueChanged.Invoke(this, new PropertyBinderEventArgs(this));
@@ -83,7 +83,7 @@ namespace PriviNex.PropertyBinder
             IPropertyEditor<PropertyType> editor, GetStringDelegate getStringDelegate)
         {
             Editor = editor;
-            Editor.OnBoundValueChanged += PropertyBoundControl_OnValueChanged;
+            Editor.OnBoundValueChanged += Editor_OnBoundValueChanged;
 
             _getValueDelegate = getValueDelegate;
             _setValueDelegate = setValueDelegate;
@@ -92,17 +92,17 @@ namespace PriviNex.PropertyBinder
             PropertyName = propertyName;
             // Reads the current property value once, keeping it as the original and showing it in
             // the editor, whose echo is suppressed as in the CurrentValue setter.
-            _suppressPropertyBoundControlOnValueChanged = true;
+            _suppressEditorOnBoundValueChanged = true;
             Editor.BoundValue = OriginalValue = CurrentValue;
-            _suppressPropertyBoundControlOnValueChanged = false;
+            _suppressEditorOnBoundValueChanged = false;
             return this;
         }
 
-        private void PropertyBoundControl_OnValueChanged(object sender, PropertyTypeEventArgs<PropertyType> e)
+        private void Editor_OnBoundValueChanged(object sender, PropertyTypeEventArgs<PropertyType> e)
         {
             // Skips edits pushed by the CurrentValue setter, which writes the property and raises
             // the event itself.
-            if (_suppressPropertyBoundControlOnValueChanged)
+            if (_suppressEditorOnBoundValueChanged)
                 return;
 
             _setValueDelegate.Invoke(e.Value);
