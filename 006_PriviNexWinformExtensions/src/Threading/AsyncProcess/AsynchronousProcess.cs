@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Threading;
-using IAsyncResult = System.IAsyncResult;
 
 namespace PriviNex.WinformExtensions.Threading.AsyncProcess
 {
