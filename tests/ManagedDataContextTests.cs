@@ -87,6 +87,26 @@ namespace PriviNex.Tests
         }
 
         [Test]
+        public void AnEditBesideTheOneInConflictIsWrittenWithTheResolvedOne()
+        {
+            var first = new TestDataContext(_file);
+            var second = new TestDataContext(_file);
+            var theirs = first.Invoices.Single(i => i.InvoiceID == "A");
+            var mine = second.Invoices.Single(i => i.InvoiceID == "A");
+            var beside = second.Invoices.Single(i => i.InvoiceID == "B");
+            theirs.Description = "theirs";
+            first.SubmitChanges();
+
+            mine.Description = "mine";
+            beside.Description = "beside";
+            var changes = second.SubmitChangesAndResolveConflicts();
+
+            Assert.AreSame(mine, changes.Conflicts.Single().Object);
+            CollectionAssert.AreEqual(new[] { "A mine", "B beside" },
+                new TestDataContext(_file).Invoices.OrderBy(i => i.InvoiceID).ToList().Select(i => i.InvoiceID + " " + i.Description));
+        }
+
+        [Test]
         public void ARowDeletedMeanwhileIsReportedAsADelete()
         {
             var first = new TestDataContext(_file);

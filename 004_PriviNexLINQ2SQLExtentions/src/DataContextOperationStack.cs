@@ -76,6 +76,8 @@ namespace PriviNex.LINQ2SQLExtentions
                     _operationQueue.Dequeue().Execute(dataContext, this);
 
                 // With the default overload, conflicts are resolved by keeping the current values.
+                // Within this scope a conflict still aborts it, since the writes of a submit in
+                // conflict are undone only with the transaction that they were made in.
                 dataChanges = dataContext.SubmitChangesAndResolveConflicts();
 
                 scope.Complete();

@@ -136,6 +136,7 @@ namespace PriviNex.LINQ2SQLExtentions
                     // ContinueOnConflict tries every change first and then throws once with all
                     // conflicts gathered in ChangeConflicts.
                     SubmitChanges(ConflictMode.ContinueOnConflict);
+                    scope.Complete();
                 }
                 catch (ChangeConflictException)
                 {
@@ -155,15 +156,17 @@ namespace PriviNex.LINQ2SQLExtentions
                         // resolved instead of throwing again.
                         change.Resolve(refreshMode, true);
                     }
-
-                    // The resolved objects are submitted again, so the values that the refresh
-                    // mode kept reach the database.
-                    SubmitChanges();
                 }
-
-                // The scope completes even after conflicts, once the resolved values are submitted.
-                scope.Complete();
             }
+
+            // A submit in conflict leaves its scope incomplete, so its writes are rolled back, and
+            // every change is submitted again, with the values that the refresh mode kept.
+            if (dataChanges.Conflicts.Count > 0)
+                using (TransactionScope scope = new TransactionScope())
+                {
+                    SubmitChanges();
+                    scope.Complete();
+                }
 
             // Events fire only after the scope is disposed, so handlers run after commit. Order is
             // deletes, updates, inserts, then the summary.
